@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class GameObjectChildActiveController
+{
+    private GameObject root;
+
+    private Dictionary<string, bool> childActive = new Dictionary<string, bool>();
+
+    public GameObjectChildActiveController(GameObject go)
+    {
+        root = go;
+    }
+
+    public void ActiveChild(bool active)
+    {
+        int cnt = root.transform.childCount;
+        childActive.Clear();
+        if (cnt > 0)
+        {
+            for (int i = 0;i < cnt;i ++)
+            {
+                var child = root.transform.GetChild(i);
+                childActive.Add(child.gameObject.name, child.gameObject.activeSelf);
+                child.gameObject.SetActive(active);
+            }
+        }
+    }
+
+    private struct GameObjectActive
+    {
+        public string name;
+
+        public bool active;
+    }
+
+    public void RestoreChild()
+    {
+        foreach(var pair in childActive)
+        {
+            var child = this.root.transform.Find(pair.Key);
+            child.gameObject.SetActive(pair.Value);
+        } 
+    }
+}

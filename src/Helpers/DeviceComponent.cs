@@ -1,0 +1,24 @@
+using UnityEngine;
+
+namespace Helpers
+{
+    public class DeviceComponent : MonoBehaviour
+    {
+        void Update()
+        {
+            DeviceHelper.ProcessDeviceEvent();
+        }
+
+        void OnGUI()
+        {
+            if (Input.anyKeyDown)
+            {
+                Event current = Event.current;
+                if (current != null && current.isKey)
+                {
+                    DeviceHelper.OnKeyPressEvent(current.keyCode.ToString());
+                }
+            }
+        }
+    }
+}
