@@ -1,4 +1,3 @@
-using CSG;
 using System.Collections.Generic;
 using GameCore;
 using Loaders;

@@ -528,7 +528,7 @@ namespace Helpers
                     }
                     else if (crc != 0)
                     {
-                        var crcChecker = new ICSharpCode.SharpZipLib.Checksums.Crc32();
+                        var crcChecker = new ICSharpCode.SharpZipLib.Checksum.Crc32();
                         crcChecker.Reset();
                         crcChecker.Update( downloadedData );
 

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Threading;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 
 namespace UpdateSystem
 {
