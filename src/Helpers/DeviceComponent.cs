@@ -7,6 +7,7 @@ namespace Helpers
         void Update()
         {
             DeviceHelper.ProcessDeviceEvent();
+            SDKPlatform.Instance.OnUpdate();
         }
 
         void OnGUI()

@@ -35,6 +35,10 @@ namespace Helpers
                 s_deviceProxy = new DeviceProxy();
             }
             s_deviceProxy.Initialize();
+            if (GameObject.Find("DeviceComponent") == null)
+            {
+                GameObject.DontDestroyOnLoad(new GameObject("DeviceComponent").AddComponent<DeviceComponent>().gameObject);
+            }
         }
 
         [LuaInterface.NoToLuaAttribute]

@@ -59,6 +59,10 @@ namespace Helpers
             sPlatformName = platformName;
             onInitCallback = callback;
             Debug.LogFormat("InitSDK:{0}, CreateObserver:{1}", sPlatformName, OBSERVER_NAME);
+            if (GameObject.Find(OBSERVER_NAME) == null)
+            {
+                GameObject.DontDestroyOnLoad(new GameObject(OBSERVER_NAME).AddComponent<IOSObserver>().gameObject);
+            }
         }
 
         /// <summary>

@@ -80,6 +80,14 @@ namespace UpdateSystem
 
         void Update()
         {
+            timePassed += Time.deltaTime;
+            if (timePassed < UpdateDefines.logWWWInterval || UpdateDefines.groupDownloadProgress == null)
+                return;
+            timePassed = 0;
+            foreach (var kv in new List<KeyValuePair<int, long>>(UpdateDefines.totalGroupDownloaded))
+            {
+                UpdateDefines.groupDownloadProgress(kv.Key, (int)kv.Value);
+            }
         }
 
 		public void Clear()
