@@ -1,0 +1,7 @@
+namespace AssetBundleBuilder
+{
+    public class ReleaseAssetController
+    {
+        public static bool supportToastLog = false;
+    }
+}

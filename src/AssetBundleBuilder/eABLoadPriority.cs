@@ -1,0 +1,9 @@
+namespace AssetBundleBuilder
+{
+    public enum eABLoadPriority
+    {
+        eLow,
+        eMid,
+        eHigh,
+    }
+}

@@ -1,0 +1,6 @@
+namespace CSGUI
+{
+    public interface IStarLabel
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Common
+{
+    public enum CommonStateCode
+    {
+        Success = 0,
+        Failed = 1,
+        CRCError = 2,
+    }
+}

@@ -1,0 +1,8 @@
+namespace ConfigJson
+{
+    public static class JsonConfigMgr
+    {
+        public const string AppConfig_KEYNAME = "AppConfig";
+        public const string AppConfig_FILENAME = "AppConfig.txt";
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace GameDLLBridge
+{
+    public static class GameDLLLoader
+    {
+        public static Type LoadScriptType = typeof(GameDLL.LoadingScript);
+    }
+}

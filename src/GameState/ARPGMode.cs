@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GameState
+{
+    public class ARPGMode : MonoBehaviour
+    {
+        public string GameModeName;
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace GameState.Command
+{
+    public class CommandPool : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Helpers
+{
+    public abstract class BuglyAbstractClass
+    {
+        public abstract void Init(string input);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Helpers
+{
+    public interface IBugly
+    {
+        void SetAppVersion(string appVersion);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace PoolSystem
+{
+    public class CachedAssetGroupDynamic : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SceneMap
+{
+    public class MapLoader : MonoBehaviour
+    {
+        public static bool EnableLog = false;
+    }
+}

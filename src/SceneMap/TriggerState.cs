@@ -1,0 +1,12 @@
+namespace SceneMap
+{
+    public enum TriggerState
+    {
+        Other,
+        OutSide,
+        Enter,
+        Inside,
+        Leave,
+        Dead,
+    }
+}

@@ -1,0 +1,7 @@
+namespace UnityCommon
+{
+    public static class GameLogger
+    {
+        public static bool enableFileLog = false;
+    }
+}

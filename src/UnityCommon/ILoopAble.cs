@@ -1,0 +1,7 @@
+namespace UnityCommon
+{
+    public interface ILoopAble
+    {
+        void OnLoop();
+    }
+}
