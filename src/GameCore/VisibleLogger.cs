@@ -21,6 +21,11 @@ namespace GameCore
 
         public static void OnLogMessageReceived(string condition, string stackTrace, LogType type)
         {
+            if (s_Lines.Count == 0)
+            {
+                // 第一条日志时创建显示它们的组件
+                Instance.enabled = enableLog;
+            }
             s_Lines.Enqueue(type == LogType.Log ? condition : type + ": " + condition);
             while (s_Lines.Count > MaxLines)
             {
