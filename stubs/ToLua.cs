@@ -38,7 +38,11 @@ namespace LuaInterface
 
         public object[] Call(params object[] args)
         {
-            try { return m_Func.Call(args); }
+            try
+            {
+                object[] results = m_Func.Call(Array.ConvertAll(args ?? new object[0], LuaState.Unwrap));
+                return results == null ? null : Array.ConvertAll(results, LuaState.Wrap);
+            }
             catch (NLua.Exceptions.LuaException e) { throw new LuaException(e.Message, e); }
         }
 

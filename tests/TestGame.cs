@@ -63,6 +63,40 @@ public static class TestGame
         for (int i = 0; i < frames; i++) Engine.Step();
     }
 
+    // the game's Lua as the tests use it: records what reaches it
+    public const string MainLua = @"
+calls = {}
+function Record(s) calls[#calls + 1] = s end
+function Calls() return table.concat(calls, ';') end
+ChatInterface = {}
+function ChatInterface.OnActorClickEvent(data) Record('click ' .. data.actorInfo.actorName) end
+function ChatInterface.PlayVoice(name, id) Record('voice ' .. name .. ' ' .. id) end
+PlayerInput = {}
+function PlayerInput.OnAreaEvent(t, id, i) Record('area ' .. t .. ' ' .. id .. ' ' .. i) end
+ChatWin = {}
+function ChatWin:ExtenOpen2(roledata, pos, sid) Record('open ' .. roledata .. ' ' .. sid .. ' ' .. tostring(self == ChatWin)) end
+function OnTimer(id, time, count) Record('timer ' .. count) end
+function Main() Record('main') end
+";
+
+    public static string LuaCalls()
+    {
+        return (string)Lua.LuaManager.Singleton.CallFunction("Calls")[0];
+    }
+
+    public static string BundleFolder(string writable) { return Path.Combine(writable, "StandaloneLinux64"); }
+
+    // a started install (no first-install clean-up) holding the lua bundle
+    public static string BootInstalled(string appConfig = null)
+    {
+        string writable = Reset();
+        File.WriteAllText(Path.Combine(writable, "version.json"), "{\"resourceVersion\":1,\"UnityEngine.version\":2017,\"openAppCount\":1}");
+        if (appConfig != null) File.WriteAllText(Path.Combine(writable, "AppConfig.txt"), appConfig);
+        Directory.CreateDirectory(BundleFolder(writable));
+        File.WriteAllBytes(Path.Combine(BundleFolder(writable), "lua"), TestServer.Bundle("Main.lua.bytes", MainLua));
+        return Boot(writable);
+    }
+
     // the first scene and MainEntry, run until the loading script takes over
     public static string Boot(string writable = null)
     {

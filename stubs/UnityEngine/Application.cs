@@ -48,7 +48,7 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
+        public static bool isDebugBuild { get; set; } = true;
 
         static void Write(LogType type, object message)
         {

@@ -109,7 +109,8 @@ namespace UnityEngine
             string assetName = Path.GetFileNameWithoutExtension(entry);
             if (type == typeof(GameObject))
             {
-                var go = new GameObject(assetName);
+                // a prefab: kept inactive so that it runs nothing; its instances are active
+                var go = new GameObject(assetName) { m_Prefab = true };
                 go.SetActive(false);
                 return go;
             }

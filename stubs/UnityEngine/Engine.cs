@@ -198,7 +198,7 @@ namespace UnityEngine
             {
                 if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
             }
-            copy.m_ActiveSelf = source.m_ActiveSelf;
+            copy.m_ActiveSelf = source.m_ActiveSelf || source.m_Prefab;
             copy.transform.SetParent(parent, false);
             copy.m_ActiveCached = false;
             RefreshActive(copy);

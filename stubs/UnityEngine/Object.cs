@@ -48,6 +48,7 @@ namespace UnityEngine
         internal readonly List<Component> m_Components = new List<Component>();
         internal bool m_ActiveSelf = true;
         internal bool m_ActiveCached;
+        internal bool m_Prefab;
         internal Transform m_Transform;
 
         public GameObject() : this("New Game Object") { }
