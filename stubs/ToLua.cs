@@ -103,19 +103,29 @@ namespace LuaInterface
             return DoString(File.ReadAllText(path), "@" + fileName);
         }
 
+        // "a.b.c" walked table by table: a missing table gives null (NLua's own path lookup aborts on it)
+        object Find(string fullPath)
+        {
+            string[] parts = fullPath.Split('.');
+            object value = m_Lua[parts[0]];
+            for (int i = 1; i < parts.Length; i++)
+            {
+                value = value is NLua.LuaTable t ? t[parts[i]] : null;
+            }
+            return value;
+        }
+
         public LuaFunction GetFunction(string funcName)
         {
-            var f = m_Lua.GetFunction(funcName);
-            return f == null ? null : new LuaFunction(f);
+            return Find(funcName) is NLua.LuaFunction f ? new LuaFunction(f) : null;
         }
 
         public LuaTable GetTable(string tableName)
         {
-            var t = m_Lua.GetTable(tableName);
-            return t == null ? null : new LuaTable(t);
+            return Find(tableName) is NLua.LuaTable t ? new LuaTable(t) : null;
         }
 
-        public object this[string fullPath] { get { return Wrap(m_Lua[fullPath]); } set { m_Lua[fullPath] = Unwrap(value); } }
+        public object this[string fullPath] { get { return Wrap(Find(fullPath)); } set { m_Lua[fullPath] = Unwrap(value); } }
 
         public void Dispose()
         {
