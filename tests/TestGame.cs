@@ -24,6 +24,8 @@ public static class TestGame
     {
         Engine.Reset();
         Application.platform = RuntimePlatform.LinuxPlayer;
+        AndroidJavaObject.ClearRegistered();
+        Common.GameFrame.IsQuitted = false;
         Logs.Clear();
         if (!s_Hooked)
         {

@@ -25,9 +25,10 @@ namespace UnityEngine
         {
             try
             {
-                if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+                if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) || !url.Contains("://"))
                 {
-                    return Tuple.Create(200L, await File.ReadAllBytesAsync(new Uri(url).LocalPath), (string)null);
+                    // a local file; on Android streamingAssetsPath is used as it is
+                    return Tuple.Create(200L, await File.ReadAllBytesAsync(url.Contains("://") ? new Uri(url).LocalPath : url), (string)null);
                 }
                 using (var cts = new CancellationTokenSource())
                 {
