@@ -122,11 +122,12 @@ public class AssetUiTests
         ResourceHelper.AssetPoolLoader_ClearCache("battle");
         TestGame.Steps(1);
         Assert.Equal(1, pool.childCount);
-        // "keep" is static and stays loaded; "fx" was unloaded and loads again from its file
-        Assert.NotNull(AssetBundleBuilder.AssetBundleCacheManager.LoadAssetBundle("fx"));
         ResourceHelper.AssetPoolLoader_ClearCache(null);
         TestGame.Steps(1);
         Assert.Equal(0, pool.childCount);
+        // the pools' bundles are unloaded but "keep", which is static
+        Assert.Null(AssetBundle.LoadFromFile(Path.Combine(TestGame.BundleFolder(writable), "keep")));
+        Assert.NotNull(AssetBundle.LoadFromFile(Path.Combine(TestGame.BundleFolder(writable), "fx")));
     }
 
     [Theory]

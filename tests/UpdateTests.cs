@@ -69,13 +69,15 @@ public class UpdateTests : IDisposable
     string Saved(string name) { return Path.Combine(GamePath.WritableAssetBundlePath, name); }
 
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void DownloadGroupFetchesItsFilesAndRecordsThem(bool useThread)
+    [InlineData(false, false)]
+    [InlineData(true, false)]
+    [InlineData(false, true)]
+    public void DownloadGroupFetchesItsFilesAndRecordsThem(bool useThread, bool bestHttp)
     {
         Add("a.ab", 1, 5); Add("b.ab", 1, 7); Add("c.ab", 1, 6); Add("other.ab", 2);
         Start();
         ResourceHelper.FileWriteThread_UseThread(useThread);
+        ResourceHelper.SetUseBestHTTP(bestHttp);
         var progress = new List<string>();
         Assert.Equal(new[] { null, "1", "7" }, Group(1, 4, progress));
         Assert.Equal(3, progress.Count);

@@ -8,18 +8,9 @@ namespace AStarPathFinder
     /// </summary>
     public class GridMap
     {
-        static GridMap s_Instance;
-
         public static GridMap Instance
         {
-            get
-            {
-                if (s_Instance == null)
-                {
-                    s_Instance = new GridMap();
-                }
-                return s_Instance;
-            }
+            get { return Singleton<GridMap>.Instance(); }
         }
 
         public string CurrentScene;

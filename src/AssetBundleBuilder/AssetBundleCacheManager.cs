@@ -72,7 +72,7 @@ namespace AssetBundleBuilder
             }
         }
 
-        public static string GetAssetBundlePath(string name)
+        static string GetAssetBundlePath(string name)
         {
             string writable = s_WritablePath + name;
             return File.Exists(writable) ? writable : s_StreamingPath + name;

@@ -8,19 +8,11 @@ namespace CSGUI
     /// </summary>
     public class CSGUIManager
     {
-        static CSGUIManager s_Instance;
         bool m_ShowErrorBox;
 
         public static CSGUIManager Instance
         {
-            get
-            {
-                if (s_Instance == null)
-                {
-                    s_Instance = new CSGUIManager();
-                }
-                return s_Instance;
-            }
+            get { return UnityCommon.Singleton<CSGUIManager>.Instance(); }
         }
 
         public void ShowToast(string msg, float duration)

@@ -9,11 +9,6 @@ namespace Lua
     {
         public Transform[] ChildTransformArray;
 
-        public string LuaTableName
-        {
-            get { return name.Replace("(Clone)", ""); }
-        }
-
         public void Show()
         {
             gameObject.SetActive(true);
@@ -28,7 +23,7 @@ namespace Lua
         {
             if (LuaManager.Singleton != null)
             {
-                LuaManager.Singleton.CallTableFunction(LuaTableName, funcName, arg1, arg2, arg3);
+                LuaManager.Singleton.CallTableFunction(name.Replace("(Clone)", ""), funcName, arg1, arg2, arg3);
             }
         }
     }

@@ -27,11 +27,6 @@ namespace NetWorkUnit
             this.index = index;
         }
 
-        public bool IsConnected
-        {
-            get { return m_Client != null && m_Client.Connected && !m_Connecting; }
-        }
-
         public void Connect(string address, int port)
         {
             Disconnect();

@@ -8,18 +8,9 @@ namespace NetWorkUnit
     /// </summary>
     public class NetworkManager : NetworkManagerBase
     {
-        static NetworkManager s_Instance;
-
         public static NetworkManager Instance
         {
-            get
-            {
-                if (s_Instance == null)
-                {
-                    s_Instance = new NetworkManager();
-                }
-                return s_Instance;
-            }
+            get { return UnityCommon.Singleton<NetworkManager>.Instance(); }
         }
 
         Dictionary<int, NetWorkService> m_Services = new Dictionary<int, NetWorkService>();

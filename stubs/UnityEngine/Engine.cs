@@ -68,7 +68,7 @@ namespace UnityEngine
             go.m_Components[go.m_Components.IndexOf(old)] = rt;
         }
 
-        public static MethodInfo FindMethod(Type type, string name, int argCount)
+        internal static MethodInfo FindMethod(Type type, string name, int argCount)
         {
             string key = type.FullName + ":" + name + ":" + argCount;
             MethodInfo found;
