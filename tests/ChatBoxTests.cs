@@ -91,7 +91,7 @@ public class ChatBoxTests
         chatWin.AddComponent<Lua.CSGUIWindowLua>();
         chatWin.AddComponent<GameLogic.GUI.ChatWindow>();
         box.OnOpenClick();
-        Assert.Equal("main;click Bob;voice rec.amr 77;open 9-Bob-3-12 2 true", TestGame.LuaCalls());
+        Assert.Equal("main true;click Bob;voice rec.amr 77;open 9-Bob-3-12 2 true", TestGame.LuaCalls());
 
         box.Cleanup();
         Assert.Equal(0, data.refCount);

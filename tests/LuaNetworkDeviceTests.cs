@@ -67,7 +67,10 @@ public class LuaNetworkDeviceTests : IDisposable
     [Fact]
     public void LuaTimersRunPauseStopAndDieOnQuit()
     {
-        TestGame.BootInstalled();
+        TestGame.BootInstalled("enableLuaLooper:true\n");
+        Assert.True(System.Convert.ToInt32(LuaManager.Singleton.CallFunction("Ticks")[0]) > 0);
+        Assert.Null(LuaManager.Singleton.CallFunction("Fail"));
+        Assert.True(TestGame.Logged("bad thing"));
         LuaFunction Callback() { return LuaManager.Singleton.GetFunction("OnTimer"); }
         uint counted = TimerHelper.StartTimer(1, 0.1f, 3, true, Callback());
         uint forever = TimerHelper.StartTimer(0, 0.02f, 0, true, Callback());

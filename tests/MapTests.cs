@@ -128,7 +128,7 @@ public class MapTests
         TestGame.Steps(2);
         player.transform.position = new Vector3(9, 0, 9);
         TestGame.Steps(2);
-        Assert.Equal("main;area 2 1 0;area 4 1 0;area 2 4 1", TestGame.LuaCalls());
+        Assert.Equal("main true;area 2 1 0;area 4 1 0;area 2 4 1", TestGame.LuaCalls());
         PlayerAvatarControl.PlayerAvatar = null;
     }
 
@@ -223,7 +223,7 @@ public class MapTests
         WalkTo(10);
         WalkTo(10);
         manager.OnLeaveScene();
-        Assert.Equal("main;area 2 42 1;area 4 42 1", TestGame.LuaCalls());
+        Assert.Equal("main true;area 2 42 1;area 4 42 1", TestGame.LuaCalls());
 
         manager.DisableBehavior(0);
         Assert.False(enterBehaviour.enabled || leaveBehaviour.enabled);
@@ -245,7 +245,7 @@ public class MapTests
         manager.ClearTrigger();
         Assert.True(extra == null);
         WalkTo(10);
-        Assert.Equal("main;area 2 42 1;area 4 42 1", TestGame.LuaCalls());
+        Assert.Equal("main true;area 2 42 1;area 4 42 1", TestGame.LuaCalls());
         PlayerAvatarControl.PlayerAvatar = null;
     }
 }

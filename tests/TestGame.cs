@@ -78,7 +78,11 @@ function PlayerInput.OnAreaEvent(t, id, i) Record('area ' .. t .. ' ' .. id .. '
 ChatWin = {}
 function ChatWin:ExtenOpen2(roledata, pos, sid) Record('open ' .. roledata .. ' ' .. sid .. ' ' .. tostring(self == ChatWin)) end
 function OnTimer(id, time, count) Record('timer ' .. count) end
-function Main() Record('main') end
+function Main() Record('main ' .. tostring(ScriptEventInterface ~= nil)) end
+function Fail() error('bad thing') end
+ticks = 0
+function Update() ticks = ticks + 1 end
+function Ticks() return ticks end
 ";
 
     public static string LuaCalls()
