@@ -22,7 +22,6 @@ namespace BestHTTP
         public int StatusCode { get; internal set; }
         public byte[] Data { get; internal set; }
         public string DataAsText { get { return Data == null ? null : Encoding.UTF8.GetString(Data); } }
-        public bool IsSuccess { get { return StatusCode >= 200 && StatusCode < 300; } }
     }
 
     public sealed class HTTPRequest : IEnumerator
@@ -50,7 +49,6 @@ namespace BestHTTP
         public byte[] RawData { get; set; }
         public bool IsKeepAlive { get; set; } = true;
         public bool DisableCache { get; set; }
-        public TimeSpan ConnectTimeout { get; set; } = TimeSpan.FromSeconds(20);
         public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(60);
 
         public void SetFields(WWWForm wwwForm) { m_Form = wwwForm; }
@@ -81,7 +79,7 @@ namespace BestHTTP
             }
             catch (OperationCanceledException)
             {
-                if (State != HTTPRequestStates.Aborted) State = HTTPRequestStates.TimedOut;
+                State = HTTPRequestStates.TimedOut;
             }
             catch (Exception e)
             {
@@ -89,12 +87,6 @@ namespace BestHTTP
                 State = HTTPRequestStates.Error;
             }
             m_Done = true;
-        }
-
-        public void Abort()
-        {
-            State = HTTPRequestStates.Aborted;
-            m_Cancel.Cancel();
         }
 
         internal bool IsDone { get { return m_Done; } }

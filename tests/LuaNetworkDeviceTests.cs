@@ -71,7 +71,7 @@ public class LuaNetworkDeviceTests : IDisposable
         Assert.True(System.Convert.ToInt32(LuaManager.Singleton.CallFunction("Ticks")[0]) > 0);
         Assert.Null(LuaManager.Singleton.CallFunction("Fail"));
         Assert.True(TestGame.Logged("bad thing"));
-        LuaFunction Callback() { return LuaManager.Singleton.GetFunction("OnTimer"); }
+        LuaFunction Callback() { return (LuaFunction)LuaManager.Singleton.CallFunction("Get", "OnTimer")[0]; }
         uint counted = TimerHelper.StartTimer(1, 0.1f, 3, true, Callback());
         uint forever = TimerHelper.StartTimer(0, 0.02f, 0, true, Callback());
         uint late = TimerHelper.StartTimer(2, 0.05f, 1, true, Callback());
@@ -116,7 +116,7 @@ public class LuaNetworkDeviceTests : IDisposable
         Assert.True(Common.GameFrame.IsQuitted);
 
         var debugger = new GameObject("Debugger").AddComponent<LuaMonoDebugger>();
-        var table = LuaManager.Singleton.GetTable("ChatInterface");
+        var table = (LuaTable)LuaManager.Singleton.CallFunction("Get", "ChatInterface")[0];
         debugger.SetTable(table);
         Assert.Same(table, typeof(LuaMonoDebugger).GetField("_luaRefTable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(debugger));
     }

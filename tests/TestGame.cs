@@ -83,6 +83,7 @@ function Fail() error('bad thing') end
 ticks = 0
 function Update() ticks = ticks + 1 end
 function Ticks() return ticks end
+function Get(name) return _G[name] end
 ";
 
     public static string LuaCalls()

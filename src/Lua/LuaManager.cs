@@ -137,16 +137,6 @@ namespace Lua
             return Run(() => f.Call(all));
         }
 
-        public LuaTable GetTable(string name)
-        {
-            return m_LuaState.GetTable(name);
-        }
-
-        public LuaFunction GetFunction(string name)
-        {
-            return m_LuaState.GetFunction(name);
-        }
-
         static object[] Run(Func<object[]> call)
         {
             try

@@ -6,14 +6,12 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position { get; internal set; }
-        public bool hit { get; internal set; }
     }
 
     public sealed class NavMeshPath
     {
         public Vector3[] corners { get; internal set; } = new Vector3[0];
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-        public void ClearCorners() { corners = new Vector3[0]; status = NavMeshPathStatus.PathInvalid; }
     }
 
     public static class NavMesh
@@ -23,7 +21,7 @@ namespace UnityEngine.AI
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
             bool ok = Mathf.Abs(sourcePosition.y) <= maxDistance;
-            hit = new NavMeshHit { hit = ok, position = ok ? new Vector3(sourcePosition.x, 0, sourcePosition.z) : Vector3.zero };
+            hit = new NavMeshHit { position = ok ? new Vector3(sourcePosition.x, 0, sourcePosition.z) : Vector3.zero };
             return ok;
         }
 

@@ -19,7 +19,6 @@ namespace UnityEngine
 
     public class Texture2D : Object
     {
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { this.width = width; this.height = height; }
         public int width { get; private set; }
         public int height { get; private set; }
@@ -68,8 +67,6 @@ namespace UnityEngine
         }
 
         string m_Path;
-
-        public string[] GetAllAssetNames() { return new List<string>(m_Entries.Keys).ToArray(); }
 
         byte[] Find(string assetName, out string entryName)
         {

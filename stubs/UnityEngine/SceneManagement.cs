@@ -10,7 +10,6 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public bool isLoaded { get { return name != null && SceneManager.s_Loaded.Contains(name); } }
-        public bool IsValid() { return name != null; }
     }
 
     public static class SceneManager

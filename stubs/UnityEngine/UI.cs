@@ -13,7 +13,6 @@ namespace UnityEngine.UI
         public Sprite sprite { get; set; }
         public Sprite overrideSprite { get { return m_Override != null ? m_Override : sprite; } set { m_Override = value; } }
         Sprite m_Override;
-        public float fillAmount { get; set; } = 1f;
     }
 
     public class Text : Graphic

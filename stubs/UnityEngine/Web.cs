@@ -142,14 +142,12 @@ namespace UnityEngine.Networking
             m_Task = WebClient.Fetch(m_Url, m_Post, timeout);
             return new AsyncOperation { m_IsDone = () => isDone };
         }
-        public AsyncOperation SendWebRequest() { return Send(); }
 
         public bool isDone { get { return m_Task != null && m_Task.IsCompleted; } }
         public bool isError { get { return isDone && m_Task.Result.Item3 != null; } }
         public string error { get { return isDone ? m_Task.Result.Item3 : null; } }
         public long responseCode { get { return isDone ? m_Task.Result.Item1 : 0; } }
         public DownloadHandler downloadHandler { get { return new DownloadHandler { m_Data = isDone ? m_Task.Result.Item2 : null }; } }
-        public void Abort() { }
         public void Dispose() { }
     }
 }
