@@ -1,7 +1,10 @@
 // Stand-in for ToLua (namespace LuaInterface and the global LuaConst): the members that LuaManager and the
 // game's helpers use, handing the Lua work to NLua (real Lua 5.4 through KeraLua).
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 public static class LuaConst
@@ -74,7 +77,95 @@ namespace LuaInterface
             m_Lua.LoadCLRPackage();
         }
 
-        public void Start() { }
+        // ToLua's wraps read a Lua function argument as a LuaFunction or a delegate, a table as a LuaTable or an array:
+        // NLua's member lookups for types and objects hand the methods that take one of those to Call below
+        public void Start()
+        {
+            m_Lua.RegisterFunction("tolua_call", this, GetType().GetMethod("Call", BindingFlags.Instance | BindingFlags.NonPublic));
+            m_Lua.RegisterFunction("tolua_converts", GetType().GetMethod("Converts", BindingFlags.Static | BindingFlags.NonPublic));
+            m_Lua.DoString(@"local call, converts, reg = tolua_call, tolua_converts, debug.getregistry()
+tolua_call, tolua_converts = nil, nil
+local function wrap(index)
+    return function(o, k)
+        local v = index(o, k)
+        if type(v) == 'userdata' and converts(o, k) then
+            return function(...)
+                local r, e = call(o, k, ...)
+                if e then error(e, 2) end
+                return r
+            end
+        end
+        return v
+    end
+end
+reg.luaNet_indexfunction = wrap(reg.luaNet_indexfunction)
+reg.luaNet_class.__index = wrap(reg.luaNet_class.__index)", "LuaState.Start");
+        }
+
+        static IEnumerable<MethodInfo> Methods(object target, string name)
+        {
+            NLua.ProxyType type = target as NLua.ProxyType;
+            BindingFlags flags = BindingFlags.Public | (type != null ? BindingFlags.Static : BindingFlags.Instance);
+            return (type != null ? type.UnderlyingSystemType : target.GetType()).GetMethods(flags).Where(m => m.Name == name);
+        }
+
+        static bool Converts(object target, string name)
+        {
+            return Methods(target, name).Any(m => m.GetParameters().Any(p => p.ParameterType == typeof(LuaFunction)
+                || p.ParameterType == typeof(LuaTable) || p.ParameterType.IsArray && !p.IsDefined(typeof(ParamArrayAttribute))));
+        }
+
+        // an error goes back to the Lua side, which raises it: a Lua error raised through .NET frames can abort the process
+        object Call(object target, string name, out string error, params object[] args)
+        {
+            error = null;
+            bool isStatic = target is NLua.ProxyType;
+            if (!isStatic) args = args.Skip(1).ToArray();   // obj:Method(...) passes obj first
+            foreach (MethodInfo method in Methods(target, name))
+            {
+                ParameterInfo[] ps = method.GetParameters();
+                object[] values = new object[ps.Length];
+                bool ok = args.Length <= ps.Length;
+                for (int i = 0; ok && i < ps.Length; i++)
+                {
+                    ok = ToType(i < args.Length ? args[i] : ps[i].HasDefaultValue ? ps[i].DefaultValue : null, ps[i].ParameterType, out values[i]);
+                }
+                if (!ok) continue;
+                try { return method.Invoke(isStatic ? null : target, values); }
+                catch (TargetInvocationException e) { error = e.InnerException.Message; return null; }
+            }
+            error = "Invalid arguments to method: " + name;
+            return null;
+        }
+
+        bool ToType(object value, Type type, out object result)
+        {
+            result = value;
+            if (value == null || type.IsInstanceOfType(value)) return value != null || !type.IsValueType;
+            if (value is NLua.LuaFunction f && type == typeof(LuaFunction)) result = new LuaFunction(f);
+            else if (value is NLua.LuaFunction && typeof(Delegate).IsAssignableFrom(type))
+            {
+                m_Lua["tolua_arg"] = value;
+                result = m_Lua.GetFunction(type, "tolua_arg");
+                m_Lua["tolua_arg"] = null;
+            }
+            else if (value is NLua.LuaTable t && type == typeof(LuaTable)) result = new LuaTable(t);
+            else if (value is NLua.LuaTable table && type.IsArray)
+            {
+                var items = new List<object>();
+                for (long i = 1; table[i] != null; i++)
+                {
+                    if (!ToType(table[i], type.GetElementType(), out object item)) return false;
+                    items.Add(item);
+                }
+                Array array = Array.CreateInstance(type.GetElementType(), items.Count);
+                Array.Copy(items.ToArray(), array, items.Count);
+                result = array;
+            }
+            else if (value is IConvertible && (type.IsPrimitive || type.IsEnum)) result = type.IsEnum ? Enum.ToObject(type, value) : Convert.ChangeType(value, type);
+            else return false;
+            return true;
+        }
 
         internal static object Wrap(object v)
         {

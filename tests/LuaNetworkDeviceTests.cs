@@ -71,10 +71,11 @@ public class LuaNetworkDeviceTests : IDisposable
         Assert.True(System.Convert.ToInt32(LuaManager.Singleton.CallFunction("Ticks")[0]) > 0);
         Assert.Null(LuaManager.Singleton.CallFunction("Fail"));
         Assert.True(TestGame.Logged("bad thing"));
-        LuaFunction Callback() { return (LuaFunction)LuaManager.Singleton.CallFunction("Get", "OnTimer")[0]; }
-        uint counted = TimerHelper.StartTimer(1, 0.1f, 3, true, Callback());
-        uint forever = TimerHelper.StartTimer(0, 0.02f, 0, true, Callback());
-        uint late = TimerHelper.StartTimer(2, 0.05f, 1, true, Callback());
+        // the game's Lua starts, pauses and stops its timers with a Lua function as the callback
+        uint Start(int type, float time, int count, bool ignore) { return System.Convert.ToUInt32(LuaManager.Singleton.CallFunction("StartTimer", type, time, count, ignore)[0]); }
+        uint counted = Start(1, 0.1f, 3, true);
+        uint forever = Start(0, 0.02f, 0, true);
+        uint late = Start(2, 0.05f, 1, true);
         TestGame.Steps(30);
         Assert.True(TimerHelper.IsDead(counted) && TimerHelper.IsDead(late));
         Assert.Equal(new[] { forever }, TimerHelper.GetRunningID());
@@ -83,14 +84,14 @@ public class LuaNetworkDeviceTests : IDisposable
         Assert.Contains("timer 2;", calls);
         Assert.True(calls.Split(';').Length > 20);
 
-        TimerHelper.PauseTimer(forever, true);
+        LuaManager.Singleton.CallFunction("PauseTimer", forever, true);
         int before = TestGame.LuaCalls().Length;
         TestGame.Steps(5);
         Assert.Equal(before, TestGame.LuaCalls().Length);
-        TimerHelper.PauseTimer(forever, false);
+        LuaManager.Singleton.CallFunction("PauseTimer", forever, false);
         TestGame.Steps(1);
         Assert.NotEqual(before, TestGame.LuaCalls().Length);
-        TimerHelper.StopTimer(forever);
+        LuaManager.Singleton.CallFunction("StopTimer", forever);
         TestGame.Steps(1);
         Assert.True(TimerHelper.IsDead(forever));
 
@@ -98,7 +99,7 @@ public class LuaNetworkDeviceTests : IDisposable
         int Fires(bool ignore)
         {
             int start = TestGame.LuaCalls().Split(';').Length;
-            uint id = TimerHelper.StartTimer(1, 0.03f, 0, ignore, Callback());
+            uint id = Start(1, 0.03f, 0, ignore);
             TestGame.Steps(20);
             TimerHelper.StopTimer(id);
             TestGame.Steps(1);
@@ -106,19 +107,30 @@ public class LuaNetworkDeviceTests : IDisposable
         }
         Assert.True(Fires(false) > Fires(true));
 
-        TimerHelper.StartTimer(1, 1f, 5, true, Callback());
-        TimerHelper.StartTimer(1, 1f, 5, true, Callback());
+        Start(1, 1f, 5, true);
+        Start(1, 1f, 5, true);
         TimerHelper.StopAllTimer();
         Assert.Empty(TimerHelper.GetRunningID());
-        TimerHelper.StartTimer(1, 1f, 5, true, Callback());
+        Start(1, 1f, 5, true);
         Application.Quit();
         Assert.Empty(TimerHelper.GetRunningID());
         Assert.True(Common.GameFrame.IsQuitted);
 
         var debugger = new GameObject("Debugger").AddComponent<LuaMonoDebugger>();
-        var table = (LuaTable)LuaManager.Singleton.CallFunction("Get", "ChatInterface")[0];
-        debugger.SetTable(table);
-        Assert.Same(table, typeof(LuaMonoDebugger).GetField("_luaRefTable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(debugger));
+        LuaManager.Singleton.CallFunction("SetTable", debugger);
+        var table = (LuaTable)typeof(LuaMonoDebugger).GetField("_luaRefTable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(debugger);
+        Assert.NotNull(table.GetLuaFunction("PlayVoice"));
+    }
+
+    [Fact]
+    public void LuaTablesReachArrayParameters()
+    {
+        TestGame.BootInstalled();
+        using (var server = new TestServer())
+        {
+            LuaManager.Singleton.CallFunction("CdnData", server.Url + "echo");
+            Assert.True(TestGame.StepUntil(() => TestGame.LuaCalls().Contains("cdn GET ?k=v%201 ")));
+        }
     }
 
     [Fact]

@@ -67,6 +67,8 @@ public static class TestGame
 
     // the game's Lua as the tests use it: records what reaches it
     public const string MainLua = @"
+import('Program', 'Lua')
+import('Program', 'Helpers')
 calls = {}
 function Record(s) calls[#calls + 1] = s end
 function Calls() return table.concat(calls, ';') end
@@ -83,7 +85,11 @@ function Fail() error('bad thing') end
 ticks = 0
 function Update() ticks = ticks + 1 end
 function Ticks() return ticks end
-function Get(name) return _G[name] end
+function StartTimer(type, time, count, ignore) return TimerHelper.StartTimer(type, time, count, ignore, OnTimer) end
+function PauseTimer(id, flag) TimerHelper.PauseTimer(id, flag) end
+function StopTimer(id) TimerHelper.StopTimer(id) end
+function SetTable(debugger) debugger:SetTable(ChatInterface) end
+function CdnData(url) ResourceHelper.DownloadCDNData(url, {'k', 'v 1'}, function(text, err) Record('cdn ' .. text) end) end
 ";
 
     public static string LuaCalls()

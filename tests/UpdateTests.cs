@@ -150,7 +150,7 @@ public class UpdateTests : IDisposable
     }
 
     [Fact]
-    public void FileListManifestCdnUrlBaseLuaAndCdnData()
+    public void FileListManifestCdnUrlAndBaseLua()
     {
         m_Base = Add("base.ab", 0, 10);
         Start();
@@ -164,11 +164,7 @@ public class UpdateTests : IDisposable
         Assert.Contains("cdn2/base.ab", m_Server.Served());
         Assert.False(ResourceHelper.CheckVersionDownloadBaseLua(9));
 
-        string text = null, err = "none";
-        ResourceHelper.DownloadCDNData(m_Server.Url + "echo", new[] { "k", "v 1" }, (t, e) => { text = t; err = e; });
-        Assert.True(TestGame.StepUntil(() => text != null || err != "none"));
-        Assert.Equal("GET ?k=v%201 ", text);
-
+        string err = "none";
         int svn = -1;
         ResourceHelper.DownloadFileListManifest(m_Server.Url + "missing/", (e, s) => { err = e; svn = s; });
         Assert.True(TestGame.StepUntil(() => svn == 0));
