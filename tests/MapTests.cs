@@ -152,6 +152,7 @@ public class MapTests
         Assert.False(camera.activeSelf || map.transform.Find("Ground").gameObject.activeSelf || GridMap.Instance.UsingHeightMap);
         MapHelper.SetRealWorldActive(true);
         Assert.True(camera.activeSelf && map.transform.Find("Ground").gameObject.activeSelf && GridMap.Instance.UsingHeightMap);
+        Assert.False(map.transform.Find("Obstacle_1_2").gameObject.activeSelf);
         map.SetSceneSleep(false);
         Assert.True(camera.activeSelf);
         Assert.False(map.transform.Find("Ground").gameObject.activeSelf);

@@ -361,18 +361,24 @@ public class UpdateTests : IDisposable
     {
         Add("a.ab", 1); Add("b.ab", 1);
         Start("visibleLog.enable:true\nvisibleLog.log:true\nvisibleLog.www:true\n");
-        var reported = new Dictionary<int, int>();
-        UpdateDefines.groupDownloadProgress = (g, bytes) => reported[g] = bytes;
+        var reported = new List<string>();
+        UpdateDefines.groupDownloadProgress = (g, bytes) => reported.Add(g + " " + bytes + " at " + Time.time);
         ResourceHelper.StartWWWLogGroup(1, true);
         Group(1);
-        Assert.True(TestGame.StepUntil(() => reported.ContainsKey(1) && reported[1] == m_Server.Files["a.ab"].Length + m_Server.Files["b.ab"].Length));
+        string total = "1 " + (m_Server.Files["a.ab"].Length + m_Server.Files["b.ab"].Length) + " at";
+        Assert.True(TestGame.StepUntil(() => reported.Exists(r => r.StartsWith(total))));
+        // once per interval, from the one loader that UpdateScript made
+        Assert.Equal(reported.Count, new HashSet<string>(reported).Count);
+        Assert.Null(GameObject.Find("WWWLoader"));
         ResourceHelper.StartWWWLogGroup(1, false);
         Assert.Empty(UpdateDefines.totalGroupDownloaded);
+        Assert.True(GUI.s_Labels.Exists(l => l.Contains("Lua started")));
 
+        // the WWW log alone
         Add("slow", 2, 1, "slow");
+        Start("visibleLog.enable:true\nvisibleLog.www:true\n");
         WWWLoader.Instance.StartDownload(m_List[2], 0, false);
         Assert.True(TestGame.StepUntil(() => GUI.s_Labels.Exists(l => l.Contains("\tslow"))));
-        Assert.True(GUI.s_Labels.Exists(l => l.Contains("Lua started")));
     }
 
     [Fact]

@@ -11,7 +11,13 @@ namespace GameCore
     /// </summary>
     public class VisibleLogger : SharedSingletonBehaviour<VisibleLogger>
     {
-        public static bool enableLog = false;
+        static bool s_EnableLog = false;
+        public static bool enableLog
+        {
+            get { return s_EnableLog; }
+            // 开启时就有显示组件（只开 visibleLog.www 时也要显示下载）
+            set { s_EnableLog = value; Instance.enabled = value; }
+        }
         public static bool logEffect = false;
         public static bool logEntity = false;
         public static bool logWWW = false;
@@ -21,11 +27,6 @@ namespace GameCore
 
         public static void OnLogMessageReceived(string condition, string stackTrace, LogType type)
         {
-            if (s_Lines.Count == 0)
-            {
-                // 第一条日志时创建显示它们的组件
-                Instance.enabled = enableLog;
-            }
             s_Lines.Enqueue(type == LogType.Log ? condition : type + ": " + condition);
             while (s_Lines.Count > MaxLines)
             {
@@ -42,9 +43,11 @@ namespace GameCore
             }
             GUI.Label(new Rect(0, 0, Screen.width, Screen.height), sb.ToString());
 
-            if (logWWW && UpdateDefines.logWWWOnGUI)
+            // 只显示 UpdateScript 建好的加载器的日志，不在它之前另建一个
+            GameObject loaders = GameObject.Find("#Loaders");
+            if (logWWW && UpdateDefines.logWWWOnGUI && loaders != null)
             {
-                GUI.Label(new Rect(Screen.width / 2, 0, Screen.width / 2, Screen.height), WWWLoader.Instance.GetVisibleLog());
+                GUI.Label(new Rect(Screen.width / 2, 0, Screen.width / 2, Screen.height), loaders.GetComponent<WWWLoader>().GetVisibleLog());
             }
         }
     }

@@ -13,6 +13,8 @@ namespace SceneMap
 
         const string MapCameraName = "MapCamera";
         Dictionary<int, GameObject> m_Teleports = new Dictionary<int, GameObject>();
+        // 休眠时关掉的子节点，唤醒时只恢复它们
+        HashSet<GameObject> m_SleepingChildren = new HashSet<GameObject>();
 
         void Awake()
         {
@@ -51,7 +53,11 @@ namespace SceneMap
         {
             foreach (Transform child in transform)
             {
-                if (child.name != MapCameraName || withCamera)
+                if (child.name == MapCameraName && !withCamera)
+                {
+                    continue;
+                }
+                if (active ? m_SleepingChildren.Remove(child.gameObject) : child.gameObject.activeSelf && m_SleepingChildren.Add(child.gameObject))
                 {
                     child.gameObject.SetActive(active);
                 }
