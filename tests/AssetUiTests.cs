@@ -81,7 +81,6 @@ public class AssetUiTests
         Assert.Equal(1, changes);
 
         var prefab = new GameObject("Bag");
-        prefab.SetActive(false);
         prefab.AddComponent<Image>();
         var transition = Child(Child(prefab, "Panel"), "Close").AddComponent<UIMotion.UITransition>();
         transition.gameObject.AddComponent<Image>();

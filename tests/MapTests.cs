@@ -78,6 +78,7 @@ public class MapTests
         p.y = 5;
         Assert.False(MapHelper.SampleCanMove(ref p));
         Assert.True(MapHelper.HasPath(Vector3.zero, new Vector3(3, 0, 4)));
+        Assert.False(MapHelper.HasPath(Vector3.zero, new Vector3(3, 50, 4)));
         Assert.True(MapHelper.HasPath2D(0, 0, 3, 4));
         Assert.Equal(5f, MapHelper.GetPathWithLength(Vector3.zero, new Vector3(3, 0, 4)));
         var path = new NavMeshPathEx { CurrentCorner = 1 };
@@ -197,7 +198,16 @@ public class MapTests
         var luaTrigger = lua.AddComponent<AreaTrigger>();
         luaTrigger._needSendEventToLua = true;
         luaTrigger._eventID = 42;
+        // a trigger inactive in the scene is not registered: activated later, it stays silent
+        var hidden = new GameObject("T2");
+        hidden.SetActive(false);
+        hidden.transform.SetParent(map.transform, false);
+        hidden.transform.position = new Vector3(20, 0, 1);
+        var hiddenTrigger = hidden.AddComponent<AreaTrigger>();
+        hiddenTrigger._needSendEventToLua = true;
+        hiddenTrigger._eventID = 43;
         manager.Init();
+        hidden.SetActive(true);
 
         void WalkTo(float x) { player.transform.position = new Vector3(x, 0, 1); TestGame.Steps(1); }
         WalkTo(50);
@@ -223,6 +233,7 @@ public class MapTests
 
         WalkTo(10);
         WalkTo(10);
+        WalkTo(20);
         manager.OnLeaveScene();
         Assert.Equal("main true;area 2 42 1;area 4 42 1", TestGame.LuaCalls());
 

@@ -25,11 +25,16 @@ namespace UnityEngine.AI
             return ok;
         }
 
+        // an end further from the mesh than the default agent's height can't be placed on it: no path
+        const float AgentHeight = 2f;
+
         public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
         {
-            path.corners = new[] { new Vector3(sourcePosition.x, 0, sourcePosition.z), new Vector3(targetPosition.x, 0, targetPosition.z) };
-            path.status = NavMeshPathStatus.PathComplete;
-            return true;
+            NavMeshHit start, end;
+            bool placed = SamplePosition(sourcePosition, out start, AgentHeight, areaMask) & SamplePosition(targetPosition, out end, AgentHeight, areaMask);
+            path.corners = placed ? new[] { start.position, end.position } : new Vector3[0];
+            path.status = placed ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid;
+            return placed;
         }
     }
 }

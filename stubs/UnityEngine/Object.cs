@@ -112,7 +112,7 @@ namespace UnityEngine
             foreach (var c in m_Components) if (c is T t && !c.m_Destroyed) list.Add(t);
             return list.ToArray();
         }
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(true); }
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
@@ -187,9 +187,14 @@ namespace UnityEngine
         public Vector3 localEulerAngles { get; set; }
         public Vector3 eulerAngles
         {
-            get { return m_Parent == null ? localEulerAngles : m_Parent.eulerAngles + localEulerAngles; }
+            get
+            {
+                Vector3 e = m_Parent == null ? localEulerAngles : m_Parent.eulerAngles + localEulerAngles;
+                return new Vector3(Angle(e.x), Angle(e.y), Angle(e.z));   // as Unity reads them: 0..360
+            }
             set { localEulerAngles = m_Parent == null ? value : value - m_Parent.eulerAngles; }
         }
+        static float Angle(float a) { a %= 360; return a < 0 ? a + 360 : a; }
         public Vector3 position
         {
             get { return m_Parent == null ? localPosition : m_Parent.position + localPosition; }

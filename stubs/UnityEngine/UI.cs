@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine.UI (Graphic, Image, Text, Slider): components that keep their values; nothing is
 // drawn. Text measures itself: characters x fontSize / 2 wide, lines x fontSize high.
+using System.Text.RegularExpressions;
+
 namespace UnityEngine.UI
 {
     public abstract class Graphic : MonoBehaviour
@@ -25,7 +27,8 @@ namespace UnityEngine.UI
             get
             {
                 int longest = 0;
-                foreach (var line in (text ?? "").Split('\n')) if (line.Length > longest) longest = line.Length;
+                // rich-text tags are not shown, so not measured
+                foreach (var line in Regex.Replace(text ?? "", "</?(b|i|size|color|material)(=[^>]*)?>", "").Split('\n')) if (line.Length > longest) longest = line.Length;
                 return longest * fontSize / 2f;
             }
         }
