@@ -88,7 +88,7 @@ tolua_call, tolua_converts = nil, nil
 local function wrap(index)
     return function(o, k)
         local v = index(o, k)
-        if type(v) == 'userdata' and converts(o, k) then
+        if type(k) == 'string' and type(v) == 'userdata' and converts(o, k) then
             return function(...)
                 local r, e = call(o, k, ...)
                 if e then error(e, 2) end

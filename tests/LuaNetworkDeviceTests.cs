@@ -129,6 +129,7 @@ public class LuaNetworkDeviceTests : IDisposable
         using (var server = new TestServer())
         {
             LuaManager.Singleton.CallFunction("CdnData", server.Url + "echo");
+            Assert.Contains("corners 1.0 6.0", TestGame.LuaCalls());
             Assert.True(TestGame.StepUntil(() => TestGame.LuaCalls().Contains("cdn GET ?k=v%201 ")));
         }
     }

@@ -69,6 +69,8 @@ public static class TestGame
     public const string MainLua = @"
 import('Program', 'Lua')
 import('Program', 'Helpers')
+import('Program', 'AStarPathFinder')
+import('Stubs', 'UnityEngine')
 calls = {}
 function Record(s) calls[#calls + 1] = s end
 function Calls() return table.concat(calls, ';') end
@@ -89,7 +91,12 @@ function StartTimer(type, time, count, ignore) return TimerHelper.StartTimer(typ
 function PauseTimer(id, flag) TimerHelper.PauseTimer(id, flag) end
 function StopTimer(id) TimerHelper.StopTimer(id) end
 function SetTable(debugger) debugger:SetTable(ChatInterface) end
-function CdnData(url) ResourceHelper.DownloadCDNData(url, {'k', 'v 1'}, function(text, err) Record('cdn ' .. text) end) end
+function CdnData(url)
+    local path = NavMeshPathEx()
+    MapHelper.FindPath(Vector3(1, 0, 2), Vector3(4, 0, 6), path)
+    local corners = path.Path.corners
+    Record('corners ' .. corners[0].x .. ' ' .. corners[corners.Length - 1].z)
+    ResourceHelper.DownloadCDNData(url, {'k', 'v 1'}, function(text, err) Record('cdn ' .. text) end) end
 ";
 
     public static string LuaCalls()
