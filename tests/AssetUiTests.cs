@@ -54,6 +54,16 @@ public class AssetUiTests
             Assert.Contains("dep.ab", server.Served());
             Assert.True(File.Exists(Path.Combine(TestGame.BundleFolder(writable), "dep.ab")));
 
+            // two bundles that depend on each other load both
+            PutBundle(writable, "p1", "One.prefab", "");
+            PutBundle(writable, "p2", "Two.prefab", "");
+            ResourceHelper.AssetBundleCacheManager_SetDependencies("p1", new[] { "p2" });
+            ResourceHelper.AssetBundleCacheManager_SetDependencies("p2", new[] { "p1" });
+            loaded = null;
+            ResourceHelper.UpdateScript_LoadGameObjectFromBundle("p1", "One", go => loaded = go);
+            Assert.True(TestGame.StepUntil(() => loaded != null));
+            Assert.Null(AssetBundle.LoadFromFile(Path.Combine(TestGame.BundleFolder(writable), "p2")));
+
             bool called = false;
             ResourceHelper.UpdateScript_LoadGameObjectFromBundle("ui.ab", "Missing", go => { called = true; Assert.Null(go); });
             Assert.True(TestGame.StepUntil(() => called));

@@ -112,11 +112,17 @@ public class UpdateTests : IDisposable
         // with the update CRC check off the bad CRC is accepted
         ResourceHelper.SetDownloadCRCOptions(false, true, true);
         m_List.Find(i => i.filePath == "f.ab").fileSize = m_Server.Files["f.ab"].Length;
+        Add("g.ab", 5);
         m_Server.Files[UpdateDefines.server_filename] = Encoding.UTF8.GetBytes(ServerList(4));
         string error = "none";
         ResourceHelper.DownloadFileListManifest(m_Server.Url, (e, svn) => error = e);
         Assert.True(TestGame.StepUntil(() => error != "none"));
         Assert.Null(Group(2, 1)[0]);
+
+        // a downloaded file that can't be written is the group's error (BestHTTP)
+        ResourceHelper.SetUseBestHTTP(true);
+        Directory.CreateDirectory(Saved("g.ab"));
+        Assert.Contains("g.ab", Group(5, 1)[0]);
     }
 
     [Fact]
@@ -134,13 +140,22 @@ public class UpdateTests : IDisposable
 
         Add("x.ab", 3);
         Add("y.ab", 4);
+        Add("z.ab", 5);
         m_Server.Files[UpdateDefines.server_filename] = Encoding.UTF8.GetBytes(ServerList(4));
         string error = "none";
         ResourceHelper.DownloadFileListManifest(m_Server.Url, (e, svn) => error = e);
         Assert.True(TestGame.StepUntil(() => error != "none"));
+        // a group with nothing left to download goes on to the next one
         done.Clear();
+        ResourceHelper.SetDownloadGroup(1, false, null, (e, g, s) => done.Add(g));
         ResourceHelper.SetDownloadGroup(3, false, null, (e, g, s) => done.Add(g));
+        Assert.True(ResourceHelper.StartDownloadGroup(2));
+        Assert.True(TestGame.StepUntil(() => done.Count == 2));
+        Assert.Equal(new[] { 1, 3 }, done);
+
+        done.Clear();
         ResourceHelper.SetDownloadGroup(4, false, null, (e, g, s) => done.Add(g));
+        ResourceHelper.SetDownloadGroup(5, false, null, (e, g, s) => done.Add(g));
         ResourceHelper.StartDownloadGroup(1);
         ResourceHelper.StopDownloadGroup(1);
         TestGame.Steps(200);

@@ -48,21 +48,25 @@ namespace AssetBundleBuilder
         public static List<string> GetAllDependencies(string name)
         {
             List<string> result = new List<string>();
-            CollectDependencies(name, result);
+            CollectDependencies(name, result, new HashSet<string>());
             result.Remove(name);
             return result;
         }
 
-        static void CollectDependencies(string name, List<string> result)
+        static void CollectDependencies(string name, List<string> result, HashSet<string> visiting)
         {
             string[] deps;
+            if (!visiting.Add(name))
+            {
+                return;
+            }
             if (s_Dependencies.TryGetValue(name, out deps))
             {
                 foreach (string dep in deps)
                 {
                     if (!result.Contains(dep) && dep != name)
                     {
-                        CollectDependencies(dep, result);
+                        CollectDependencies(dep, result, visiting);
                     }
                 }
             }

@@ -230,6 +230,7 @@ namespace UpdateSystem
             if (files.Count == 0)
             {
                 result(null, groupid, svn);
+                StartNextGroup();
                 return 0;
             }
             DownloadEntry entry = new DownloadEntry();

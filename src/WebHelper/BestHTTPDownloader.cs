@@ -66,8 +66,15 @@ namespace WebHelper
                 }
                 else
                 {
-                    FileHelper.CheckFileSavePath(m_SavePath);
-                    File.WriteAllBytes(m_SavePath, data);
+                    try
+                    {
+                        FileHelper.CheckFileSavePath(m_SavePath);
+                        File.WriteAllBytes(m_SavePath, data);
+                    }
+                    catch (Exception e)
+                    {
+                        m_LastError = e.Message;
+                    }
                 }
             }
             m_StateCode = m_LastError == null ? 0 : 1;
