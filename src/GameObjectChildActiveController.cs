@@ -5,7 +5,7 @@ public class GameObjectChildActiveController
 {
     private GameObject root;
 
-    private Dictionary<string, bool> childActive = new Dictionary<string, bool>();
+    private Dictionary<Transform, bool> childActive = new Dictionary<Transform, bool>();
 
     public GameObjectChildActiveController(GameObject go)
     {
@@ -21,7 +21,7 @@ public class GameObjectChildActiveController
             for (int i = 0;i < cnt;i ++)
             {
                 var child = root.transform.GetChild(i);
-                childActive.Add(child.gameObject.name, child.gameObject.activeSelf);
+                childActive.Add(child, child.gameObject.activeSelf);
                 child.gameObject.SetActive(active);
             }
         }
@@ -38,8 +38,7 @@ public class GameObjectChildActiveController
     {
         foreach(var pair in childActive)
         {
-            var child = this.root.transform.Find(pair.Key);
-            child.gameObject.SetActive(pair.Value);
+            pair.Key.gameObject.SetActive(pair.Value);
         } 
     }
 }

@@ -371,12 +371,14 @@ public class AssetUiTests
         var root = new GameObject("Root");
         Child(root, "A");
         Child(root, "B").SetActive(false);
+        var twin = Child(root, "A");
+        twin.SetActive(false);
         var controller = new GameObjectChildActiveController(root);
         controller.ActiveChild(true);
-        Assert.True(root.transform.Find("B").gameObject.activeSelf);
+        Assert.True(root.transform.Find("B").gameObject.activeSelf && twin.activeSelf);
         controller.RestoreChild();
         Assert.True(root.transform.Find("A").gameObject.activeSelf);
-        Assert.False(root.transform.Find("B").gameObject.activeSelf);
+        Assert.False(root.transform.Find("B").gameObject.activeSelf || twin.activeSelf);
 
         NameTableHelper.Clear();
         var named = new GameObject("Named").AddComponent<NameTableHelper>();

@@ -22,7 +22,7 @@ public class ChatBoxTests
         string writable = TestGame.BootInstalled();
         File.WriteAllBytes(Path.Combine(TestGame.BundleFolder(writable), "config"), TestServer.Bundle("ChatSettings.json",
             "{\"channel_settings\": {\"1\": {\"fullstyle_namecolor\": {\"r\": 1, \"a\": 1}, \"fullstyle_textcolor\": {\"g\": 1, \"a\": 1}, \"icon\": \"chan_world\"}}}"));
-        File.WriteAllBytes(Path.Combine(TestGame.BundleFolder(writable), "icon"), TestServer.Bundle("icon_role_3.png", "", "chan_world.png", ""));
+        File.WriteAllBytes(Path.Combine(TestGame.BundleFolder(writable), "icon"), TestServer.Bundle("icon_role_3.png", "", "chan_world.png", "", "icon_flag_0_1.png", ""));
         ResourceHelper.ReLoadConfigBundle();
 
         var player = new GameObject("Player").AddComponent<GameLogic.Creature>();
@@ -64,7 +64,12 @@ public class ChatBoxTests
             channelID = 1,
             actorInfo = new ChatActorInfo { actorID = 9, actorName = "Bob", Job = 3, actorlevel = 12, serverID = 2, vipinfo = new List<byte> { 2, 4, 0, 1 } }
         };
+        // an earlier message without a second flag hides its icon; the next one shows it again
+        box.SetMessageData(new ChatStruct { msg = "", channelID = 1, actorInfo = new ChatActorInfo { vipinfo = new List<byte> { 2, 4, 0, 0 } } });
+        Assert.False(box.FlagIcons[1].enabled);
         box.SetMessageData(data);
+        Assert.True(box.FlagIcons[1].enabled);
+        Assert.Equal("icon_flag_0_1", box.FlagIcons[1].sprite.name);
         Assert.Equal(1, data.refCount);
         Assert.Equal("Bob", box.NameText.text);
         Assert.Equal(new Color(1, 0, 0, 1), box.NameText.color);

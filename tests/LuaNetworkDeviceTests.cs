@@ -284,6 +284,12 @@ public class LuaNetworkDeviceTests : IDisposable
         Assert.Null(SDKPlatform.Instance.ExecCmd("Login", "{}"));
         Assert.Equal("SDKPlatform is Not Initialized", GameObject.Find("GUI_ROOT").transform.Find("Toast").GetComponent<UnityEngine.UI.Text>().text);
 
+        // without the Java side it stays uninitialised, and the frames go on without errors
+        Assert.Null(SDKPlatform.CreateSDKPlatformInstance((f, j) => { }));
+        TestGame.Logs.Clear();
+        TestGame.Steps(1);
+        Assert.False(TestGame.Logged("Exception"));
+
         var player = RegisterAndroid();
         var events = new List<string>();
         Assert.NotNull(SDKPlatform.CreateSDKPlatformInstance((f, j) => events.Add(f + " " + j)));

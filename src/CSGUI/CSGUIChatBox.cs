@@ -233,6 +233,8 @@ namespace CSGUI
                     byte e = actorInfo.vipinfo[i + 1];
                     if (e > 0)
                     {
+                        FlagIcons[validIndex].SetIcon(string.Format("icon_flag_{0}_{1}", b, e));
+                        FlagIcons[validIndex].GetComponent<Image>().enabled = true;
                         validIndex++;
                     }
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -10,7 +11,7 @@ namespace Helpers
     {
         private UnityAction<string, string> _cbHandler = null;
         
-        private readonly Queue<string[]> m_eventQueue = new Queue<string[]>();
+        private readonly ConcurrentQueue<string[]> m_eventQueue = new ConcurrentQueue<string[]>();
 
         //对应Android类路径
         public SDKProxy(string javaInterface, UnityAction<string, string> callback)
@@ -21,9 +22,9 @@ namespace Helpers
 
         public void OnUpdate()
         {
-            while (m_eventQueue.Count > 0)
+            string[] e;
+            while (m_eventQueue.TryDequeue(out e))
             {
-                var e = m_eventQueue.Dequeue();
                 CallLua(e[0], e[1]); //Call,and remove.
             }
         }
@@ -57,11 +58,11 @@ namespace Helpers
             if (m_isInitialized)
                 return;
             
-                m_isInitialized = true;
             _instance.jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             _instance.jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
             m_sdkProxy = new SDKProxy(SDKProxyClassName, callBackHandler);
            _instance.jo.Call("SetProxy",m_sdkProxy);
+            m_isInitialized = true;
         }
 
         public static SDKPlatform CreateSDKPlatformInstance(UnityAction<string, string> callBackHandler, string SDKProxyClassName = "com.solrizo.game.CSharpProxy")
