@@ -142,7 +142,7 @@ namespace AreaTriggers
         public void EnableBehavior(int triggerIndex, int behaviorID)
         {
             AreaTrigger areaTrigger;
-            if (_areaTriggerMaps.TryGetValue(triggerIndex, out areaTrigger))
+            if (_areaTriggerMaps != null && _areaTriggerMaps.TryGetValue(triggerIndex, out areaTrigger))
             {
                 areaTrigger.EnableBehavior(behaviorID);
             }
@@ -154,7 +154,7 @@ namespace AreaTriggers
         public void DisableBehavior(int index)
         {
             AreaTrigger areaTrigger;
-            if (_areaTriggerMaps.TryGetValue(index, out areaTrigger))
+            if (_areaTriggerMaps != null && _areaTriggerMaps.TryGetValue(index, out areaTrigger))
             {
                 areaTrigger.DisableBehavior();
             }
@@ -163,7 +163,7 @@ namespace AreaTriggers
         public void DoEnterAction(int index)
         {
             AreaTrigger areaTrigger;
-            if (_areaTriggerMaps.TryGetValue(index, out areaTrigger))
+            if (_areaTriggerMaps != null && _areaTriggerMaps.TryGetValue(index, out areaTrigger))
             {
                 areaTrigger.DoEnterAction();
             }
@@ -171,7 +171,7 @@ namespace AreaTriggers
         public void DoExitAction(int index)
         {
             AreaTrigger areaTrigger;
-            if (_areaTriggerMaps.TryGetValue(index, out areaTrigger))
+            if (_areaTriggerMaps != null && _areaTriggerMaps.TryGetValue(index, out areaTrigger))
             {
                 areaTrigger.DoExitAction();
             }

@@ -62,6 +62,7 @@ namespace CSGUI
         {
             if (num == this._starSolidNum)  // 目标值就是当前显示值
             {
+                _destSolidNum = num;
                 return;
             }
 

@@ -26,16 +26,18 @@ namespace Helpers
 
         public static void DownloadLarge (string url, string savePath, string where, ResourceHelper.OnDownloadCallback OnDownload, System.Action<int, int> onProgress = null, int fileLen = 0, string fileCRC = null)
         {
+            long crc;
+            long.TryParse(fileCRC, out crc);
             if (where == "bundle")
             {
-                DownloadBundle(url, savePath, fileLen, 0L, delegate(string filePath, string error)
+                DownloadBundle(url, savePath, fileLen, crc, delegate(string filePath, string error)
                 {
                     OnDownload(!string.IsNullOrEmpty(error) ? 1 : 0, fileLen, savePath, error);
                 });
             }
             else
             {
-                DownloadFile(url, savePath, savePath, fileLen, 0L, delegate(string filePath, string error)
+                DownloadFile(url, savePath, savePath, fileLen, crc, delegate(string filePath, string error)
                 {
                     OnDownload(!string.IsNullOrEmpty(error) ? 1 : 0, fileLen, savePath, error);
                 });
@@ -544,8 +546,15 @@ namespace Helpers
 
                     if (string.IsNullOrEmpty( error ))
                     {
-                        Common.FileHelper.CheckFileSavePath( savePath );
-                        File.WriteAllBytes( savePath, downloadedData );
+                        try
+                        {
+                            Common.FileHelper.CheckFileSavePath( savePath );
+                            File.WriteAllBytes( savePath, downloadedData );
+                        }
+                        catch (Exception e)
+                        {
+                            error = e.Message;
+                        }
                         yield return null;
                     }
                 }

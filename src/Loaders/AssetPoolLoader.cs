@@ -57,6 +57,7 @@ namespace Loaders
                 foreach (PoolEntry entry in pool.FindAll(e => e.assetBundleName == assetBundleName && e.assetName == assetName))
                 {
                     Object.Destroy(entry.instance);
+                    AssetBundleCacheManager.UnloadAssetBundle(entry.assetBundleName);
                     pool.Remove(entry);
                 }
             }

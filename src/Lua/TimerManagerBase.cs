@@ -160,7 +160,7 @@ namespace Lua
             for (int i = 0, n = timelist.Count; i < n; ++i)
             {
                 ITimerEntry entry = timelist[i];
-                if (entry == null || entry.IsPause)
+                if (entry == null || (entry.IsPause && !entry.IsDead))
                     continue;
                 if (entry.Update(Time.time))
                 {

@@ -96,6 +96,7 @@ namespace NetWorkUnit
                     if (client == m_Client)
                     {
                         m_Client = null;
+                        client.Close();
                         OnError(e is EndOfStreamException ? "connection closed" : e.Message);
                     }
                 });

@@ -27,14 +27,20 @@ namespace SceneMap
 
         IEnumerator DoLoadScene(string assetBundleName, string sceneName, bool active, LoadSceneMode mode)
         {
-            yield return AssetBundleCacheManager.LoadAssetBundleAsync(assetBundleName, ab => { });
-            yield return SceneManager.LoadSceneAsync(sceneName, mode);
-            if (active)
+            try
             {
-                SceneManager.SetActiveScene(SceneManager.GetSceneByName(sceneName));
-                GridMap.Instance.CurrentScene = sceneName;
+                yield return AssetBundleCacheManager.LoadAssetBundleAsync(assetBundleName, ab => { });
+                yield return SceneManager.LoadSceneAsync(sceneName, mode);
+                if (active)
+                {
+                    SceneManager.SetActiveScene(SceneManager.GetSceneByName(sceneName));
+                    GridMap.Instance.CurrentScene = sceneName;
+                }
             }
-            m_Loading--;
+            finally
+            {
+                m_Loading--;
+            }
         }
 
         public void UnLoadScene(string sceneName)

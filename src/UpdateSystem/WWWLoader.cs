@@ -136,7 +136,8 @@ namespace UpdateSystem
                     }
                     else
                     {
-                        SharedSingletonBehaviour<WWWLoader>.Instance.DoneLoading(this, null, string.Format("Uri.TryCreate failed {0}", url));
+                        error = string.Format("Uri.TryCreate failed {0}", url);
+                        SharedSingletonBehaviour<WWWLoader>.Instance.DoneLoading(this, null, error);
                     }
                 }
                 else
