@@ -148,7 +148,7 @@ namespace CSGUI
             ChatSettings cfg = ChatSettings.GetChatSettings();
             ChatSettings.Chat_requirement cr = null;
             ChatActorInfo actorInfo = data.actorInfo;
-            if (cfg.channel_settings.TryGetValue((int)data.channelID, out cr))
+            if (cfg.channel_settings.TryGetValue(data.channelID, out cr))
             {
                 NameText.text = actorInfo.actorName;
                 NameText.color = cr.fullstyle_namecolor;

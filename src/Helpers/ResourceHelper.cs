@@ -329,7 +329,7 @@ namespace Helpers
             {
                 if (null != callback)
                 {
-                    callback(sp as GameObject);
+                    callback(sp);
                 }
             }, null, eABLoadPriority.eMid);
         }
@@ -579,7 +579,7 @@ namespace Helpers
         //CDN 中的size, 本地中的正确size
         public static void DownloadFile (string url, string filePath, string savePath, int fileSize, long crc, System.Action<string, string> callback)
         {
-            (SharedSingletonBehaviour<WWWLoader>.Instance as MonoBehaviour).StartCoroutine( WaitForWWW( url, filePath, savePath, fileSize, crc, callback ) );
+            SharedSingletonBehaviour<WWWLoader>.Instance.StartCoroutine( WaitForWWW( url, filePath, savePath, fileSize, crc, callback ) );
         }
 
 

@@ -73,7 +73,7 @@ namespace UpdateSystem
             string CheckFileSize(byte[] downloadedData)
             {
                 string error = null;
-                if (dlc_info.fileSize != (long)downloadedData.Length)
+                if (dlc_info.fileSize != downloadedData.Length)
                 {
                     error = string.Format("wrong filesize {0} {1} != {2}", dlc_info.filePath, dlc_info.fileSize, downloadedData.Length);
                 }
