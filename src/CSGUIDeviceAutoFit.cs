@@ -285,8 +285,7 @@ public static class CSGUIDeviceAutoFit
             CSGUIDeviceLayoutResolutionInfo info = default(CSGUIDeviceLayoutResolutionInfo);
             if (childsResolution != null && childsResolution.TryGetValue(childPath, out info))
             {
-                CSGUIDeviceLayoutResolutionInfo secInfo = info;
-                return secInfo.anchoredPosition;
+                return info.anchoredPosition;
             }
             return Vector3.zero;
         }
@@ -301,8 +300,7 @@ public static class CSGUIDeviceAutoFit
             CSGUIDeviceLayoutResolutionInfo info = default(CSGUIDeviceLayoutResolutionInfo);
             if (childsResolution != null && childsResolution.TryGetValue(childPath, out info))
             {
-                CSGUIDeviceLayoutResolutionInfo secInfo = info;
-                return secInfo.sizeDelta;
+                return info.sizeDelta;
             }
             return Vector2.zero;
         }

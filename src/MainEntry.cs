@@ -68,7 +68,6 @@ public class MainEntry : MonoBehaviour
         yield return null;
 #endregion
 
-        string appCfgKey = JsonConfigMgr.AppConfig_KEYNAME;
         string appCfgFile = JsonConfigMgr.AppConfig_FILENAME;
 
         string internalAppConfigPath = GamePath.WritablePath + JsonConfigMgr.AppConfig_FILENAME;
@@ -241,7 +240,7 @@ public class MainEntry : MonoBehaviour
         }
         else
         {
-            openAppCount = ++openAppCount;
+            ++openAppCount;
             AppDataModel.SetOpenAppCount(openAppCount);
             ApplicationStateController.ChangeState(ApplicationStateController.eApplicationState.eLoading);
         }       

@@ -172,14 +172,13 @@ namespace CSGUI
 
                 // 喇叭消息
                 string channelIconName = cr.icon;
-                string chatContent2 = chatContent;
                 if (data.actorInfo.IsGuangBo)
                 {
-                    chatContent2 = "<color=#f00f19>" + chatContent2 + "</color>";
+                    chatContent = "<color=#f00f19>" + chatContent + "</color>";
                     channelIconName = "emot_imge_7";
                 }
 
-                this.text = chatContent2;
+                this.text = chatContent;
 
                 if (data.channelID != 4)
                 {

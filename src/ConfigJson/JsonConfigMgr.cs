@@ -2,7 +2,6 @@ namespace ConfigJson
 {
     public static class JsonConfigMgr
     {
-        public const string AppConfig_KEYNAME = "AppConfig";
         public const string AppConfig_FILENAME = "AppConfig.txt";
     }
 }

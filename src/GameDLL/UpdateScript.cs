@@ -76,7 +76,7 @@ namespace GameDLL
         void AssetBundleIntialize()
         {
             GameObject _SoundRoot = GameObject.Find("SoundRoot");   
-            GameCore.SoundManager _SoundManager = _SoundRoot.AddComponent<GameCore.SoundManager>();
+            _SoundRoot.AddComponent<GameCore.SoundManager>();
 
 			GameObject _LoadersRoot = new GameObject("#Loaders");
             //场景资源加载类

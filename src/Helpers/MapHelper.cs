@@ -216,8 +216,7 @@ namespace Helpers
         }
         public static int[] FindTeleport(int currentSceneID, int targetSceneID, int targetX, int targetY)
         {
-            int[] values = UnityCommon.Singleton<TeleportModel>.Instance().FindTeleport(currentSceneID, targetSceneID, targetX, targetY);
-            return values;
+            return UnityCommon.Singleton<TeleportModel>.Instance().FindTeleport(currentSceneID, targetSceneID, targetX, targetY);
         }
 
         public static float DifferHeight(float x0, float y0, float x1, float y1, float height)

@@ -91,7 +91,6 @@ namespace UpdateSystem
             {
                 if (totalGroupDownloaded.Count == 0)
                 {
-                    var log = WWWLoader.Instance.GetComponent<WWWLogger>();
                     WWWLoader.Instance.StopWWWLogGroup();
                 }
             }
