@@ -10,12 +10,12 @@ namespace Helpers
     public class PhoneNativeHelperAndroid : IPhoneNative
     {
         //对应Android类路径
-        private static string jc1Name = "com.solrizo.game.ToolActivity";
+        private static string toolActivityName = "com.solrizo.game.ToolActivity";
 
-        private static AndroidJavaClass jc1;
+        private static AndroidJavaClass toolActivity;
         public PhoneNativeHelperAndroid()
         {
-            jc1 = new AndroidJavaClass(jc1Name);
+            toolActivity = new AndroidJavaClass(toolActivityName);
         }
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace Helpers
         /// <returns></returns>
         public long GetROMTotalSpace()
         {
-            return jc1.CallStatic<long>("GetROMTotalSpace");
+            return toolActivity.CallStatic<long>("GetROMTotalSpace");
         }
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace Helpers
         /// <returns></returns>
         public long GetROMFreeSpace()
         {
-            return jc1.CallStatic<long>("GetROMFreeSpace");
+            return toolActivity.CallStatic<long>("GetROMFreeSpace");
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace Helpers
         /// <returns></returns>
         public long GetRAMTotalSpace()
         {
-            return jc1.CallStatic<long>("GetRAMTotalSpace");
+            return toolActivity.CallStatic<long>("GetRAMTotalSpace");
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace Helpers
         /// <returns></returns>
         public long GetRAMFreeSpace()
         {
-            return jc1.CallStatic<long>("GetRAMFreeSpace");
+            return toolActivity.CallStatic<long>("GetRAMFreeSpace");
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace Helpers
         /// <returns></returns>
         public string GetIMEI()
         {
-            return jc1.CallStatic<string>("GetIMEI");
+            return toolActivity.CallStatic<string>("GetIMEI");
         }
     }
 }

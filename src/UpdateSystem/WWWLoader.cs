@@ -92,8 +92,8 @@ namespace UpdateSystem
                 {
                     string savePath = GamePath.WritableAssetBundlePath + dlc_info.filePath;
 
-                    BestHTTPDownloader dowloader = new BestHTTPDownloader();
-                    if (dowloader.Init(url, savePath, null))
+                    BestHTTPDownloader downloader = new BestHTTPDownloader();
+                    if (downloader.Init(url, savePath, null))
                     {
                         /**
                         cache和crc冲突
@@ -103,19 +103,19 @@ namespace UpdateSystem
                         */
                         if (dlc_info.fileSize > LargeFile)
                         {
-                            dowloader.SetFileCRC(dlc_info.fileSize, null);
-                            dowloader.RequestDownload(StreamSize, false);
+                            downloader.SetFileCRC(dlc_info.fileSize, null);
+                            downloader.RequestDownload(StreamSize, false);
                         }
                         else
                         {
-                            dowloader.SetFileCRC(dlc_info.fileSize, null);
-                            dowloader.RequestDownload(0, false);
+                            downloader.SetFileCRC(dlc_info.fileSize, null);
+                            downloader.RequestDownload(0, false);
                         }
-                        BestHTTP.HTTPRequest request = dowloader.CurrentRequest;
+                        BestHTTP.HTTPRequest request = downloader.CurrentRequest;
                         yield return request;
-                        if (dowloader.StateCode != 0)
+                        if (downloader.StateCode != 0)
                         {
-                            error = dowloader.LastError;
+                            error = downloader.LastError;
                         }
                         else
                         {

@@ -43,14 +43,14 @@ namespace UpdateSystem
                     BestHTTP.HTTPRequest www = new BestHTTP.HTTPRequest(uri, BestHTTP.HTTPMethods.Post);
                     if (postData != null)
                     {
-                        var fomr = new UnityEngine.WWWForm();
+                        var form = new UnityEngine.WWWForm();
 
                         foreach (var kv in postData)
                         {
-                            fomr.AddField(kv.Key, kv.Value);
+                            form.AddField(kv.Key, kv.Value);
                         }
 
-                        www.SetFields(fomr);
+                        www.SetFields(form);
                     }
                     www.Send();
                     yield return www;
